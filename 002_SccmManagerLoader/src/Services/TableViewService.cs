@@ -1,0 +1,22 @@
+using DevExpress.Mvvm.UI;
+using DevExpress.Xpf.Grid;
+
+namespace SccmManager.Loader.Services
+{
+    public class TableViewService : ServiceBase, ITableViewService
+    {
+        public void BestFitColumns()
+        {
+            if (AssociatedObject is TableView view)
+            {
+                // Fits only the third column, so the grid must have at least three columns.
+                view.BestFitColumn(view.Grid.Columns[2]);
+            }
+            else
+            {
+                // Fails loudly when attached to anything other than a TableView.
+                throw new System.Exception($"Tried to use a service associated with {typeof(TableView)} but actually references {AssociatedObject.GetType()}");
+            }
+        }
+    }
+}
