@@ -3,7 +3,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using SccmManager.ClientLoader.Annotations;
-using weldeDor.Helpers;
+using smcTeam.Helpers;
 using YamlDotNet.Serialization;
 
 namespace SccmManager.Loader.Model.Setup

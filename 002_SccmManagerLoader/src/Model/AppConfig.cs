@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using SccmManager.ClientLoader.Annotations;
 using SccmManager.Loader.Model.Setup;
-using weldeDor.Helpers;
+using smcTeam.Helpers;
 using YamlDotNet.Serialization;
 
 namespace SccmManager.Loader.Model

@@ -21,7 +21,7 @@ namespace SccmManager.Loader.Setup
     using SccmManager.Loader.Model;
     using SccmManager.Loader.Model.Setup;
     using SccmManager.Loader.Services;
-    using weldeDor.Helpers;
+    using smcTeam.Helpers;
 
 
     public class ConfigurationWizardViewModel : ViewModelBase
