@@ -245,7 +245,7 @@ namespace SccmManager.Loader.Model
 		/// <param name="force"></param>
 		public void UpdateClient(bool force)
 		{
-			if (CheckProcessRunning(this.ClientFile))
+			if (CheckProcessRunning(Path.GetFileNameWithoutExtension(this.ClientFile)))
 			{
 				throw new ProcessRunningException(this.ClientFile, LanguageTranslater.Translate(TranslationKeyForClientRunning));
 			}
@@ -279,7 +279,7 @@ namespace SccmManager.Loader.Model
 		/// </summary>
 		public void Rollback()
 		{
-			if (CheckProcessRunning(this.ClientFile))
+			if (CheckProcessRunning(Path.GetFileNameWithoutExtension(this.ClientFile)))
 			{
 				throw new ProcessRunningException(this.ClientFile, LanguageTranslater.Translate(TranslationKeyForClientRunning));
 			}
@@ -339,7 +339,7 @@ namespace SccmManager.Loader.Model
 				string clientVer = m_clientHelper.InstalledVersion?.ToString().Replace('.', '-') ?? "0-0-0-0";
 				if (clientVer != "0-0-0-0" && m_forceUpdateDate.HasValue)
 				{
-					clientVer = $"{clientVer}_{m_forceUpdateDate}";
+					clientVer = $"{clientVer}_{m_forceUpdateDate:yyyy-MM-dd_HH-mm-ss}";
 				}
 
 				// backup current version
@@ -374,13 +374,14 @@ namespace SccmManager.Loader.Model
 				File.Delete(Path.Combine(this.Directories.Temp, m_clientZipFile));
 				File.Delete(hashFile);
 
-				UpdateCompleted?.Invoke(this, new UpdateCompletedEventArgs());
 				File.WriteAllText(Path.Combine(this.Directories.UserData, m_localConfigFile), m_serverConfig.Serialize());
 
 				if (File.Exists(Path.Combine(this.Directories.Application, "update.lock")))
 				{
 					File.Delete(Path.Combine(this.Directories.Application, "update.lock"));
 				}
+
+				UpdateCompleted?.Invoke(this, new UpdateCompletedEventArgs());
 			}
 			catch (Exception ex)
 			{
