@@ -38,8 +38,8 @@ namespace SccmManager.Loader.Model.Setup {
         var site = serverManager.Sites.FirstOrDefault(s => s.Name.ToLower() == Site.ToLower());
 
         // Fails when either the site or the application under it is absent; the application is
-        // looked up as "/" plus the configured path.
-        if (site?.Applications["/" + Configuration.IISApplicationPath] == null) {
+        // looked up as "/" plus the configured path, with or without its leading slash.
+        if (site?.Applications["/" + Configuration.IISApplicationPath.TrimStart('/')] == null) {
           WriteLog($"IIS-Anwendung {Configuration.IISApplicationPath} nicht gefunden", LogType.Error);
           return false;
         }

@@ -177,14 +177,12 @@ namespace SccmManager.Loader.Model.Setup {
       var orgPath = Path.Combine(task.Configuration.InstallationPath, task.Configuration.ClientDirectory);
       var version = FileVersionInfo.GetVersionInfo(Path.Combine(orgPath, "roundhouse.console.exe"));
       var newFolder = version.FileVersion.Replace('.', '-');
-      // This check is against a relative path from the working directory, not the history root;
-      // the timestamp suffix it adds also contains characters such as ':' that are invalid in
-      // folder names.
-      if (Directory.Exists(newFolder)) {
-        newFolder = $"{newFolder}_{DateTime.Now}";
+      var root = Path.Combine(task.Configuration.InstallationPath, @"Roundhouse-Version");
+      // A second backup of the same version gets a time suffix that is a valid folder name.
+      if (Directory.Exists(Path.Combine(root, newFolder))) {
+        newFolder = $"{newFolder}_{DateTime.Now:yyyy-MM-dd_HH-mm-ss}";
       }
 
-      var root = Path.Combine(task.Configuration.InstallationPath, @"Roundhouse-Version");
       var newPath = Path.Combine(root, newFolder);
 
       task.WriteLog("1. tmpFile: " + tempFile, LogType.Info);
