@@ -189,11 +189,6 @@ namespace SccmManager.Loader.Setup
 
             try
             {
-                // This runs before ClientSetup is assigned, so the default view is built over an
-                // empty collection and does not show tasks added later.
-                TaskView = CollectionViewSource.GetDefaultView(Tasks);
-                BindingOperations.EnableCollectionSynchronization(Tasks, _syncLock);
-
                 if (IsInDesignMode)
                 {
                     return;
@@ -205,10 +200,7 @@ namespace SccmManager.Loader.Setup
                 #region ClientSetup
                 ClientSetupConfiguration clientConfig;
                 string clientConfigFileName = Path.Combine(DirectoryHelper.GetCurrentDirectory(false), "ClientSetupConfiguration.yml");
-                // The existence check uses a path relative to the process working directory, while
-                // the load and save use the application directory; when the two differ, the file
-                // may be overwritten with defaults or a missing file may be read.
-                if (File.Exists("ClientSetupConfiguration.yml"))
+                if (File.Exists(clientConfigFileName))
                 {
                     clientConfig = Serializer.DeserializeYaml<ClientSetupConfiguration>(clientConfigFileName);
                     clientConfig.FileName = clientConfigFileName;
@@ -250,6 +242,9 @@ namespace SccmManager.Loader.Setup
                 DirectoryManager dirMng = DirectoryManager.CreateNew(m_appConfig.Server, m_appConfig.ServerPath, m_appConfig.ServerEnableSSL, m_appConfig.BasePath);
                 ClientSetup = new ClientSetup(clientConfig, new Logging(dirMng.Directories.Logging, "ClientSetup"));
                 ClientSetup.CurrentTaskChanged += OnCurrentTaskChanged;
+                // Made once ClientSetup is set, so the view shows its tasks.
+                TaskView = CollectionViewSource.GetDefaultView(Tasks);
+                BindingOperations.EnableCollectionSynchronization(Tasks, _syncLock);
 
                 // This path depends on the loaded or default setup configuration, so it must
                 // follow the ClientSetup construction above.
@@ -419,10 +414,11 @@ namespace SccmManager.Loader.Setup
                 // thread after the await, so the lines below run on the UI thread.
                 await Task.Factory.StartNew(ClientSetup.Start);
                 // The version refresh after a run is written with IgnoreChanges set, presumably so
-                // it does not count as a user edit. If GetClientVersion throws, IgnoreChanges
-                // stays true.
+                // it does not count as a user edit. It is read first, so a failure leaves
+                // IgnoreChanges unset.
+                string version = GetClientVersion();
                 m_clientConfig.IgnoreChanges = true;
-                m_clientConfig.VersionString = GetClientVersion();
+                m_clientConfig.VersionString = version;
                 m_clientConfig.IgnoreChanges = false;
             }
             catch (Exception e)
