@@ -69,33 +69,12 @@ namespace DevExpress.Xpf.Editors
 {
 	public class ButtonEdit : TextBox
 	{
-		public static readonly DependencyProperty EditValueProperty =
-			DependencyProperty.Register(nameof(EditValue), typeof(object), typeof(ButtonEdit), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-		public ButtonEdit()
-		{
-			SetBinding(TextProperty, new Binding(nameof(EditValue)) { Source = this, Mode = BindingMode.TwoWay });
-		}
-
-		public object EditValue
-		{
-			get => GetValue(EditValueProperty);
-			set => SetValue(EditValueProperty, value);
-		}
+		public object EditValue { get; set; }
 
 		public event RoutedEventHandler DefaultButtonClick;
 
 		protected virtual void OnDefaultButtonClick(object sender, RoutedEventArgs e)
 		{
-		}
-
-		/// <summary>
-		/// A double click stands for the default button
-		/// </summary>
-		protected override void OnMouseDoubleClick(System.Windows.Input.MouseButtonEventArgs e)
-		{
-			base.OnMouseDoubleClick(e);
-			DefaultButtonClick?.Invoke(this, e);
 		}
 	}
 

@@ -88,21 +88,15 @@ namespace DevExpress.Mvvm.DataAnnotations
 	}
 
 	/// <summary>
-	/// Holds the metadata providers; the stand-in's property grid shows no editors, so nothing reads them
+	/// The stand-in's property grid shows no editors, so nothing reads the metadata
 	/// </summary>
 	public class MetadataLocator
 	{
-		private readonly List<Type> m_providers = new List<Type>();
-
 		public static MetadataLocator Default { get; set; }
 
 		public static MetadataLocator Create() => new MetadataLocator();
 
-		public MetadataLocator AddMetadata<TProvider>()
-		{
-			m_providers.Add(typeof(TProvider));
-			return this;
-		}
+		public MetadataLocator AddMetadata<TProvider>() => this;
 	}
 
 	public class MetadataBuilder<T>

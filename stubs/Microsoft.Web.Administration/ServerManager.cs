@@ -81,17 +81,11 @@ namespace Microsoft.Web.Administration
 		/// </summary>
 		public Application this[string path]
 			=> m_site.SelectNodes("application").Cast<XmlElement>().Where(app => app.GetAttribute("path") == path)
-			         .Select(app => new Application(path)).FirstOrDefault();
+			         .Select(app => new Application()).FirstOrDefault();
 	}
 
 	public class Application
 	{
-		public Application(string path)
-		{
-			Path = path;
-		}
-
-		public string Path { get; }
 	}
 
 	public class Configuration
@@ -131,7 +125,6 @@ namespace Microsoft.Web.Administration
 
 		public object this[string attributeName]
 		{
-			get => Attributes[attributeName].Value;
 			set => m_element.SetAttribute(attributeName, Convert.ToString(value));
 		}
 
