@@ -1,8 +1,12 @@
 // Plain stand-in for DevExpress WPF controls (not served): each control derives from the nearest
 // WPF control, with only the members and dependency properties that the program and its XAML use.
+using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Forms.Integration;
+using System.Windows.Input;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/core", "DevExpress.Xpf.Core")]
@@ -67,14 +71,35 @@ namespace DevExpress.Xpf.Core
 
 namespace DevExpress.Xpf.Editors
 {
+	/// <summary>
+	/// A text box that shows and sets EditValue; a double click on the text raises DefaultButtonClick
+	/// </summary>
 	public class ButtonEdit : TextBox
 	{
-		public object EditValue { get; set; }
+		public static readonly DependencyProperty EditValueProperty =
+			DependencyProperty.Register(nameof(EditValue), typeof(object), typeof(ButtonEdit), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+		public ButtonEdit()
+		{
+			SetBinding(TextProperty, new Binding(nameof(EditValue)) { Source = this, Mode = BindingMode.TwoWay });
+		}
+
+		public object EditValue
+		{
+			get => GetValue(EditValueProperty);
+			set => SetValue(EditValueProperty, value);
+		}
 
 		public event RoutedEventHandler DefaultButtonClick;
 
 		protected virtual void OnDefaultButtonClick(object sender, RoutedEventArgs e)
 		{
+		}
+
+		protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+		{
+			base.OnMouseDoubleClick(e);
+			DefaultButtonClick?.Invoke(this, e);
 		}
 	}
 
@@ -202,18 +227,46 @@ namespace DevExpress.Xpf.Grid
 namespace DevExpress.Xpf.PropertyGrid
 {
 	/// <summary>
-	/// Shows the selected object as its content
+	/// Hands on to the framework's own property grid (Windows Forms), which reads the properties through
+	/// TypeDescriptor and so through the metadata of MetadataLocator.Default
 	/// </summary>
-	public class PropertyGridControl : ContentControl
+	public class PropertyGridControl : WindowsFormsHost
 	{
 		public static readonly DependencyProperty SelectedObjectProperty =
 			DependencyProperty.Register(nameof(SelectedObject), typeof(object), typeof(PropertyGridControl),
-			                            new PropertyMetadata(null, (d, e) => ((ContentControl)d).Content = e.NewValue));
+			                            new PropertyMetadata(null, (d, e) => ((PropertyGridControl)d).OnSelectedObjectChanged(e)));
+
+		private readonly System.Windows.Forms.PropertyGrid m_grid = new System.Windows.Forms.PropertyGrid();
+
+		public PropertyGridControl()
+		{
+			Child = m_grid;
+		}
 
 		public object SelectedObject
 		{
 			get => GetValue(SelectedObjectProperty);
 			set => SetValue(SelectedObjectProperty, value);
 		}
+
+		private void OnSelectedObjectChanged(DependencyPropertyChangedEventArgs e)
+		{
+			if (e.OldValue is INotifyPropertyChanged oldItem)
+				oldItem.PropertyChanged -= OnSelectedObjectPropertyChanged;
+			if (e.NewValue is INotifyPropertyChanged newItem)
+				newItem.PropertyChanged += OnSelectedObjectPropertyChanged;
+			m_grid.SelectedObject = e.NewValue;
+		}
+
+		/// <summary>
+		/// Shows values that the program sets, once the grid's own edit is done; edits made in the grid are
+		/// not WPF input, so the commands are queried again here
+		/// </summary>
+		private void OnSelectedObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
+			=> Dispatcher.BeginInvoke(new Action(() =>
+			{
+				m_grid.Refresh();
+				CommandManager.InvalidateRequerySuggested();
+			}));
 	}
 }

@@ -88,27 +88,113 @@ namespace DevExpress.Mvvm.DataAnnotations
 	}
 
 	/// <summary>
-	/// The stand-in's property grid shows no editors, so nothing reads the metadata
+	/// Builds the metadata of each provider; the locator set as Default adds it to TypeDescriptor, which the
+	/// property grid reads: hidden properties are left out, read-only ones are marked ReadOnly
 	/// </summary>
 	public class MetadataLocator
 	{
-		public static MetadataLocator Default { get; set; }
+		private static MetadataLocator s_default;
+
+		private readonly Dictionary<Type, MetadataBuilder> m_metadata = new Dictionary<Type, MetadataBuilder>();
+
+		public static MetadataLocator Default
+		{
+			get => s_default;
+			set
+			{
+				s_default = value;
+				foreach (KeyValuePair<Type, MetadataBuilder> metadata in value.m_metadata)
+					TypeDescriptor.AddProvider(new MetadataDescriptionProvider(metadata.Key, metadata.Value), metadata.Key);
+			}
+		}
 
 		public static MetadataLocator Create() => new MetadataLocator();
 
-		public MetadataLocator AddMetadata<TProvider>() => this;
+		public MetadataLocator AddMetadata<TProvider>()
+		{
+			Type providerType = typeof(TProvider).GetInterfaces().First(type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IMetadataProvider<>));
+			Type itemType     = providerType.GetGenericArguments()[0];
+			var  builder      = (MetadataBuilder)Activator.CreateInstance(typeof(MetadataBuilder<>).MakeGenericType(itemType));
+			providerType.GetMethod(nameof(IMetadataProvider<object>.BuildMetadata)).Invoke(Activator.CreateInstance(typeof(TProvider)), new object[] { builder });
+			m_metadata[itemType] = builder;
+			return this;
+		}
+
+		private class MetadataDescriptionProvider : TypeDescriptionProvider
+		{
+			private readonly MetadataBuilder m_builder;
+
+			public MetadataDescriptionProvider(Type type, MetadataBuilder builder) : base(TypeDescriptor.GetProvider(type))
+			{
+				m_builder = builder;
+			}
+
+			public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
+				=> new MetadataTypeDescriptor(base.GetTypeDescriptor(objectType, instance), m_builder);
+		}
+
+		private class MetadataTypeDescriptor : CustomTypeDescriptor
+		{
+			private readonly MetadataBuilder m_builder;
+
+			public MetadataTypeDescriptor(ICustomTypeDescriptor parent, MetadataBuilder builder) : base(parent)
+			{
+				m_builder = builder;
+			}
+
+			public override PropertyDescriptorCollection GetProperties() => Apply(base.GetProperties());
+
+			public override PropertyDescriptorCollection GetProperties(Attribute[] attributes) => Apply(base.GetProperties(attributes));
+
+			private PropertyDescriptorCollection Apply(PropertyDescriptorCollection properties)
+			{
+				var result = new List<PropertyDescriptor>();
+				foreach (PropertyDescriptor property in properties)
+				{
+					m_builder.Properties.TryGetValue(property.Name, out PropertyMetadataBuilder metadata);
+					if (metadata?.IsHidden == true)
+						continue;
+					result.Add(metadata?.IsReadOnly == true ? TypeDescriptor.CreateProperty(property.ComponentType, property, ReadOnlyAttribute.Yes) : property);
+				}
+
+				return new PropertyDescriptorCollection(result.ToArray());
+			}
+		}
 	}
 
-	public class MetadataBuilder<T>
+	public abstract class MetadataBuilder
 	{
-		public PropertyMetadataBuilder Property<TProperty>(Expression<Func<T, TProperty>> property) => new PropertyMetadataBuilder();
+		internal Dictionary<string, PropertyMetadataBuilder> Properties { get; } = new Dictionary<string, PropertyMetadataBuilder>();
+	}
+
+	public class MetadataBuilder<T> : MetadataBuilder
+	{
+		public PropertyMetadataBuilder Property<TProperty>(Expression<Func<T, TProperty>> property)
+		{
+			string name = ((MemberExpression)property.Body).Member.Name;
+			if (!Properties.TryGetValue(name, out PropertyMetadataBuilder metadata))
+				Properties[name] = metadata = new PropertyMetadataBuilder();
+			return metadata;
+		}
 	}
 
 	public class PropertyMetadataBuilder
 	{
-		public PropertyMetadataBuilder Hidden() => this;
+		internal bool IsHidden { get; private set; }
 
-		public PropertyMetadataBuilder ReadOnly() => this;
+		internal bool IsReadOnly { get; private set; }
+
+		public PropertyMetadataBuilder Hidden()
+		{
+			IsHidden = true;
+			return this;
+		}
+
+		public PropertyMetadataBuilder ReadOnly()
+		{
+			IsReadOnly = true;
+			return this;
+		}
 	}
 }
 
