@@ -27,7 +27,8 @@ namespace SccmManager.Loader.Model.Tests
 
 		public ClientSetupTests()
 		{
-			m_root                  = Path.Combine(Path.GetTempPath(), "setup-" + Guid.NewGuid());
+			// on Linux /dev/shm is another volume than the temp folder, as an installation path on another drive
+			m_root                  = Path.Combine(Directory.Exists("/dev/shm") ? "/dev/shm" : Path.GetTempPath(), "setup-" + Guid.NewGuid());
 			m_installationPath      = Path.Combine(m_root, "SCCM");
 			m_applicationHostConfig = Path.Combine(m_root, "applicationHost.config");
 			Directory.CreateDirectory(Path.Combine(m_installationPath, "Client"));

@@ -102,8 +102,11 @@ namespace SccmManager.Loader.Model.Tests
 			LocalAppDataManager manager = NewManager();
 			var messages = new List<string>();
 			manager.UpdateProgressChanged += (sender, e) => messages.Add(e.Message);
+			bool lockedAtCompletion = true;
+			manager.UpdateCompleted += (sender, e) => lockedAtCompletion = File.Exists(Path.Combine(manager.Directories.Application, "update.lock"));
 
 			Assert.Null(RunToCompletion(manager, m => m.UpdateClient(false)));
+			Assert.False(lockedAtCompletion);
 
 			Assert.Equal(m_clientVersion, manager.InstalledClientVersion);
 			Assert.False(manager.VersionOutOfDate);

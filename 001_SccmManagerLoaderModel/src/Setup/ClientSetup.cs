@@ -121,14 +121,13 @@ namespace SccmManager.Loader.Model.Setup {
 
         // update Ordner komprimieren
         task.WriteLog("Komprimiere Ordner " + clientUpdateTempDir, LogType.Info);
-        // Packed before the move, since the move takes away clientUpdateTempDir.
         ZipFile.CreateFromDirectory(clientUpdateTempDir, m_clientTempZipFile);
 
         //update Ordner in lokalen Ordner umbenennen
         task.WriteLog("Umbenennen Ordner " + m_clientDir, LogType.Info);
-        // Directory.Move needs the temp folder and client folder on the same volume; otherwise it
-        // throws after the old client is already deleted.
-        Directory.Move(clientUpdateTempDir, m_clientDir);
+        // Unpacked from the new zip rather than moved, so the client folder may lie on another
+        // volume than the temp folder.
+        ZipFile.ExtractToDirectory(m_clientTempZipFile, m_clientDir);
       }
 
       var fileToMove = Path.Combine(m_clientDownloadDir, "Client.zip");
@@ -174,7 +173,7 @@ namespace SccmManager.Loader.Model.Setup {
 
     private void BackupClient(ITaskItem task) {
       var tempFile = Path.Combine(m_tempPath, @"last.zip");
-      var orgPath = Path.Combine(task.Configuration.InstallationPath, task.Configuration.ClientDirectory);
+      var orgPath = Path.Combine(task.Configuration.InstallationPath, task.Configuration.ClientDirectory ?? "");
       var version = FileVersionInfo.GetVersionInfo(Path.Combine(orgPath, "roundhouse.console.exe"));
       var newFolder = version.FileVersion.Replace('.', '-');
       var root = Path.Combine(task.Configuration.InstallationPath, @"Roundhouse-Version");
@@ -216,15 +215,16 @@ namespace SccmManager.Loader.Model.Setup {
       var clientConfigName = Path.GetFileName(task.Configuration.ClientConfigFilename);
 
       // The file is written into the download folder where clients fetch it; ClientConfigFilename
-      // must be relative, or Combine discards the earlier parts.
+      // must be relative, or Combine discards the earlier parts. A directory left unset is the
+      // installation path itself, as in PreTasks.
       var clientConfigFile = Path.Combine(
                                           task.Configuration.InstallationPath,
-                                          task.Configuration.ClientDownloadDirectory,
+                                          task.Configuration.ClientDownloadDirectory ?? "",
                                           task.Configuration.ClientConfigFilename);
 
       // Read from the client folder after UpdateClientFile, so the published version matches the
       // newly installed exe.
-      var clientVersionInfo = FileVersionInfo.GetVersionInfo(Path.Combine(task.Configuration.InstallationPath, task.Configuration.ClientDirectory, "roundhouse.console.exe"));
+      var clientVersionInfo = FileVersionInfo.GetVersionInfo(Path.Combine(task.Configuration.InstallationPath, task.Configuration.ClientDirectory ?? "", "roundhouse.console.exe"));
 
       task.WriteLog($"Update Serverversion for {clientConfigName} to {clientVersionInfo.FileVersion}", LogType.Info);
 

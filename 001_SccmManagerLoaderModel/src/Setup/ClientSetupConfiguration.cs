@@ -202,9 +202,8 @@ namespace SccmManager.Loader.Model.Setup
             // already ends with the separator plus domain, it is left as is.
             var domainName = IPGlobalProperties.GetIPGlobalProperties().DomainName;
             Server = Dns.GetHostName();
-            domainName = "<domain separator>" + domainName;
-            // If the machine has no domain, domainName is just the separator, and it is appended
-            // unless the host name already ends with it.
+            // A machine without a domain keeps its plain host name.
+            domainName = string.IsNullOrEmpty(domainName) ? "" : "<domain separator>" + domainName;
             if (!Server.EndsWith(domainName))
             {
                 Server += domainName;
