@@ -9,8 +9,10 @@ namespace SccmManager.Loader.Services
         {
             if (AssociatedObject is TableView view)
             {
-                // Fits only the third column, so the grid must have at least three columns.
-                view.BestFitColumn(view.Grid.Columns[2]);
+                foreach (var column in view.Grid.Columns)
+                {
+                    view.BestFitColumn(column);
+                }
             }
             else
             {

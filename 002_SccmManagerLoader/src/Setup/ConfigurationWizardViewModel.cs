@@ -82,10 +82,9 @@ namespace SccmManager.Loader.Setup
 
         public DXObservableCollection<ITaskItem> Tasks
         {
-            // Each read builds a new collection copied from ClientSetup.Tasks, so TaskView, the
-            // synchronization registration and the select loops each work on a different wrapper;
-            // only the task items themselves are shared. With no ClientSetup the result is an
-            // empty collection.
+            // Each read builds a new collection copied from ClientSetup.Tasks, so the select loops
+            // each work on their own wrapper; only the task items themselves are shared. With no
+            // ClientSetup the result is an empty collection.
             get { return new DXObservableCollection<ITaskItem>(ClientSetup?.Tasks ?? new List<ITaskItem>()); }
         }
 
@@ -182,7 +181,8 @@ namespace SccmManager.Loader.Setup
             m_getCurrentVersionCommand = new DelegateCommand(OnGetCurrentVersion);
             m_selectAllCommand = new DelegateCommand(OnSelectAll);
             m_unselectAllCommand = new DelegateCommand(OnUnselectAll);
-            m_forceUpdateCommand = new DelegateCommand(OnForceUpdate);
+            // Without a client config, after a failed start, there is nothing to force.
+            m_forceUpdateCommand = new DelegateCommand(OnForceUpdate, () => m_clientConfig != null);
 
             #endregion
 
@@ -209,10 +209,9 @@ namespace SccmManager.Loader.Setup
                 {
                     clientConfig = new ClientSetupConfiguration();
                     clientConfig.FileName = clientConfigFileName;
-                    // Registry.GetValue returns null when the key is missing but the empty-string
-                    // default when only the value is missing, so the fallback folder is used only
-                    // in the first case and InstallationPath can end up empty.
-                    clientConfig.InstallationPath = Registry.GetValue($@"HKEY_LOCAL_MACHINE\Software\Microsoft\ConfigMgr10\Setup{arch}", "Installation Directory", "")?.ToString() ?? @"C:\Program Files\Microsoft Configuration Manager";
+                    // Registry.GetValue returns null when the key is missing and the null default
+                    // when only the value is missing, so both fall back to the default folder.
+                    clientConfig.InstallationPath = Registry.GetValue($@"HKEY_LOCAL_MACHINE\Software\Microsoft\ConfigMgr10\Setup{arch}", "Installation Directory", null)?.ToString() ?? @"C:\Program Files\Microsoft Configuration Manager";
                     clientConfig.ClientDownloadDirectory = @"ccmsetup";
                     clientConfig.IISApplicationPath = "/ClientApp";
 
@@ -242,9 +241,11 @@ namespace SccmManager.Loader.Setup
                 DirectoryManager dirMng = DirectoryManager.CreateNew(m_appConfig.Server, m_appConfig.ServerPath, m_appConfig.ServerEnableSSL, m_appConfig.BasePath);
                 ClientSetup = new ClientSetup(clientConfig, new Logging(dirMng.Directories.Logging, "ClientSetup"));
                 ClientSetup.CurrentTaskChanged += OnCurrentTaskChanged;
-                // Made once ClientSetup is set, so the view shows its tasks.
-                TaskView = CollectionViewSource.GetDefaultView(Tasks);
-                BindingOperations.EnableCollectionSynchronization(Tasks, _syncLock);
+                // Made once ClientSetup is set, so the view shows its tasks; the synchronization
+                // is registered on the collection that the view wraps.
+                DXObservableCollection<ITaskItem> tasks = Tasks;
+                TaskView = CollectionViewSource.GetDefaultView(tasks);
+                BindingOperations.EnableCollectionSynchronization(tasks, _syncLock);
 
                 // This path depends on the loaded or default setup configuration, so it must
                 // follow the ClientSetup construction above.
@@ -302,7 +303,8 @@ namespace SccmManager.Loader.Setup
             catch (Exception exception)
             {
                 // Any failure leaves the rest of the constructor undone, so ClientSetup,
-                // m_clientConfig or ConfigurationItems may stay null and later commands can fail.
+                // m_clientConfig or ConfigurationItems may stay null; the commands then report an
+                // error or can't be executed.
                 MessageBox.Show(exception.Message ?? "", string.Empty, MessageBoxButton.OK, MessageBoxImage.Error);
 
             }
@@ -547,9 +549,9 @@ namespace SccmManager.Loader.Setup
                         Directory.CreateDirectory(tempDir);
                     }
 
-                    // ExtractToFile without overwrite throws if a ccmsetup.exe is left in the temp
-                    // folder from an earlier run whose cleanup did not happen.
-                    file.ExtractToFile(tempFile);
+                    // Overwrites a ccmsetup.exe left in the temp folder by an earlier run whose
+                    // cleanup did not happen.
+                    file.ExtractToFile(tempFile, true);
                     
                     FileVersionInfo version = FileVersionInfo.GetVersionInfo(tempFile);
                     // A version mismatch only produces a notice; the archive is still accepted
