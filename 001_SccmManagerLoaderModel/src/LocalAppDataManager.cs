@@ -37,7 +37,7 @@ namespace SccmManager.Loader.Model
 		}
 
 		/// <summary>
-		/// Occurs when the update process is clompleted
+		/// Occurs when the update process is completed
 		/// </summary>
 		public event EventHandler<UpdateCompletedEventArgs> UpdateCompleted;
 
@@ -187,8 +187,8 @@ namespace SccmManager.Loader.Model
 			using (Stream stream = m_webClient.OpenRead(Url.Combine(this.ServerUrls.Client, $"{clientConfigFile}?nocache={Guid.NewGuid()}")))
 			using (StreamReader reader = new StreamReader(stream))
 			{
-				var jsonString = reader.ReadToEnd();
-				m_serverConfig = ClientConfig.Deserialize(jsonString);
+				var yamlString = reader.ReadToEnd();
+				m_serverConfig = ClientConfig.Deserialize(yamlString);
 				if (m_serverConfig == null)
 				{
 					throw new Exception(
@@ -295,7 +295,7 @@ namespace SccmManager.Loader.Model
 				UpdateProgress(LanguageTranslater.Translate(TranslationKeyForClientFileDeletion));
 				DeleteAllFilesAndDirs(this.Directories.Application);
 				UpdateProgress(LanguageTranslater.Translate(TranslationKeyForClientFileExtraction));
-				ZipFile.ExtractToDirectory(zipFile, Path.Combine(new[] { this.Directories.Application }));
+				ZipFile.ExtractToDirectory(zipFile, this.Directories.Application);
 				UpdateCompleted?.Invoke(this, new UpdateCompletedEventArgs(null));
 			}
 			catch (Exception ex)
@@ -369,7 +369,7 @@ namespace SccmManager.Loader.Model
 				{
 				}
 
-				ZipFile.ExtractToDirectory(Path.Combine(this.Directories.Temp, m_clientZipFile), Path.Combine(new[] { this.Directories.Application }));
+				ZipFile.ExtractToDirectory(Path.Combine(this.Directories.Temp, m_clientZipFile), this.Directories.Application);
 
 				File.Delete(Path.Combine(this.Directories.Temp, m_clientZipFile));
 				File.Delete(hashFile);
