@@ -47,7 +47,7 @@ namespace SccmManager.Loader.Model.Setup {
         var configuration = serverManager.GetWebConfiguration(Site, Configuration.IISApplicationPath);
         // The section is read from the application's web.config level, so the mime map is added
         // there rather than server-wide.
-        var staticContentSection = ((Microsoft.Web.Administration.ConfigurationElement) configuration.GetSection("system.webServer/staticContent"));
+        var staticContentSection = configuration.GetSection("system.webServer/staticContent");
         var staticContentCollection = staticContentSection.GetCollection();
 
         // Only the stored value is lowercased, so an Extension given with capitals never matches

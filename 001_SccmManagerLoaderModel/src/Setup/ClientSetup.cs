@@ -187,7 +187,7 @@ namespace SccmManager.Loader.Model.Setup {
       task.WriteLog("1. tmpFile: " + tempFile, LogType.Info);
       task.WriteLog("2. actual config: " + orgPath, LogType.Info);
       task.WriteLog("3. version: " + version.FileVersion, LogType.Info);
-      task.WriteLog($"4. New Folder: " + newFolder, LogType.Info);
+      task.WriteLog("4. New Folder: " + newFolder, LogType.Info);
       task.WriteLog("5. path of history: " + root, LogType.Info);
       task.WriteLog("6. path of new client in history: " + newPath, LogType.Info);
 
