@@ -75,7 +75,7 @@ namespace SccmManager.Loader
                         {
                             setupconfig.Server = server;    
                         }
-                        var setup = new ClientSetup(setupconfig, (ILogging)new Logging(string.Empty, GetPrivate.GetPublicInt32(196)));
+                        var setup = new ClientSetup(setupconfig, new Logging(string.Empty, GetPrivate.GetPublicInt32(196)));
                         setup.Start();
                         // Exits here so a silent install never falls through to the administrator
                         // check or the wizard.
