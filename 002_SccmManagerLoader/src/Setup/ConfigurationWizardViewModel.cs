@@ -194,41 +194,39 @@ namespace SccmManager.Loader.Setup
                     return;
                 }
 
-                string arch = "_" + "x64" ;
-
 
                 #region ClientSetup
-                ClientSetupConfiguration clientConfig;
-                string clientConfigFileName = Path.Combine(DirectoryHelper.GetCurrentDirectory(false), "ClientSetupConfiguration.yml");
-                if (File.Exists(clientConfigFileName))
+                ClientSetupConfiguration setupConfig;
+                string setupConfigFileName = Path.Combine(DirectoryHelper.GetCurrentDirectory(false), "ClientSetupConfiguration.yml");
+                if (File.Exists(setupConfigFileName))
                 {
-                    clientConfig = Serializer.DeserializeYaml<ClientSetupConfiguration>(clientConfigFileName);
-                    clientConfig.FileName = clientConfigFileName;
+                    setupConfig = Serializer.DeserializeYaml<ClientSetupConfiguration>(setupConfigFileName);
+                    setupConfig.FileName = setupConfigFileName;
                 }
                 else
                 {
-                    clientConfig = new ClientSetupConfiguration();
-                    clientConfig.FileName = clientConfigFileName;
+                    setupConfig = new ClientSetupConfiguration();
+                    setupConfig.FileName = setupConfigFileName;
                     // Registry.GetValue returns null when the key is missing and the null default
                     // when only the value is missing, so both fall back to the default folder.
-                    clientConfig.InstallationPath = Registry.GetValue($@"HKEY_LOCAL_MACHINE\Software\Microsoft\ConfigMgr10\Setup{arch}", "Installation Directory", null)?.ToString() ?? @"C:\Program Files\Microsoft Configuration Manager";
-                    clientConfig.ClientDownloadDirectory = @"ccmsetup";
-                    clientConfig.IISApplicationPath = "/ClientApp";
+                    setupConfig.InstallationPath = Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Microsoft\ConfigMgr10\Setup_x64", "Installation Directory", null)?.ToString() ?? @"C:\Program Files\Microsoft Configuration Manager";
+                    setupConfig.ClientDownloadDirectory = @"ccmsetup";
+                    setupConfig.IISApplicationPath = "/ClientApp";
 
-                    if (Directory.Exists(Path.Combine(clientConfig.InstallationPath, @"Client")))
+                    if (Directory.Exists(Path.Combine(setupConfig.InstallationPath, @"Client")))
                     {
-                        clientConfig.ClientDirectory = "Client";
+                        setupConfig.ClientDirectory = "Client";
                     }
                     else
                     {
                         // An empty ClientDirectory makes Path.Combine drop that segment, so the
                         // client executable is then looked up directly under InstallationPath.
-                        clientConfig.ClientDirectory = string.Empty;
+                        setupConfig.ClientDirectory = string.Empty;
                     }
 
                     // Defaults are written at once so that the next start loads this file instead
                     // of reading the registry again.
-                    Serializer.SerializeYaml(clientConfig, clientConfig.FileName);
+                    Serializer.SerializeYaml(setupConfig, setupConfig.FileName);
                 }
                 #endregion
 
@@ -239,7 +237,7 @@ namespace SccmManager.Loader.Setup
                 #endregion
 
                 DirectoryManager dirMng = DirectoryManager.CreateNew(m_appConfig.Server, m_appConfig.ServerPath, m_appConfig.ServerEnableSSL, m_appConfig.BasePath);
-                ClientSetup = new ClientSetup(clientConfig, new Logging(dirMng.Directories.Logging, "ClientSetup"));
+                ClientSetup = new ClientSetup(setupConfig, new Logging(dirMng.Directories.Logging, "ClientSetup"));
                 ClientSetup.CurrentTaskChanged += OnCurrentTaskChanged;
                 // Made once ClientSetup is set, so the view shows its tasks; the synchronization
                 // is registered on the collection that the view wraps.
@@ -271,7 +269,7 @@ namespace SccmManager.Loader.Setup
 
                 // Loading and defaulting set properties and raise the change flags; clearing them
                 // here keeps Save disabled until the user edits something.
-                clientConfig.HasChanges = false;
+                setupConfig.HasChanges = false;
                 m_clientConfig.HasChanges = false;
                 m_appConfig.HasChanges = false;
 
